@@ -399,13 +399,13 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
         /// </summary>
         private void Init()
         {
-            string s = @"\";
+            string s = Path.DirectorySeparatorChar.ToString();
             char[] separator = s.ToCharArray();
             string[] array = null;
             array = ConnectivityPackagePath.Split(separator);
 
             if (array.Length > 0)
-                ConPackRootPath = String.Join(@"\", array, 0, array.Length - 2);
+                ConPackRootPath = String.Join(s, array, 0, array.Length - 2);
          
             mre = new System.Threading.ManualResetEvent(false);
             string helpFile = "";
@@ -506,17 +506,17 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
         /// </summary>
         private void SetDRAVEVIOLogo()
         {
-            string s = @"\";
+            string s = Path.DirectorySeparatorChar.ToString();
             char[] separator = s.ToCharArray();
             string[] array = null;
             array = ConnectivityPackagePath.Split(separator);
             string imgPath = "";
             if (array.Length > 0)
-                imgPath = String.Join(@"\", array, 0, array.Length - 2);
+                imgPath = String.Join(s, array, 0, array.Length - 2);
             try
             {
 
-                Image img = Image.FromFile(imgPath + @"\FI IED Common\Configuration Wizard\dravevio_logo.gif");
+                Image img = Image.FromFile(Path.Combine(imgPath, "FI IED Common", "Configuration Wizard", "dravevio_logo.gif"));
                 parentWizard.Picture = img.GetThumbnailImage(64, 32, null, IntPtr.Zero);
             }
             catch (FileNotFoundException ex)
