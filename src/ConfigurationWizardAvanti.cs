@@ -1661,9 +1661,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
             while (true)
             {
                 // Read bytes sent by the server
-                bytes = clientSocket.Receive(buffer, buffer.Length, 0);
+                bytes = clientSocket.Receive(buffer, 1, 0);
                 rstr += ASCII.GetString(buffer, 0, bytes);
-                if (bytes < (buffer.Length))
+                if (bytes < 1 || rstr.EndsWith("\n"))
                 {
                     break;
                 }
