@@ -90,7 +90,7 @@ namespace Tests
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
             {
                 window.Find<RadioButton>("OnlineRadioButton").PerformClick();
-                window.Press("NextButton");
+                window.NextTo("GenerateConfPage");
                 timer.Interval = 100;
                 timer.Tick += delegate
                 {

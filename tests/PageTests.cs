@@ -58,8 +58,7 @@ namespace Tests
             IPCMNavigatorStructureObject ied = Program.CreateIed("SPA", "REF 610", false, "127.0.0.1");
             using (TestWindow window = new TestWindow(ied))
             {
-                window.Press("NextButton");
-                window.Press("NextButton");
+                window.NextTo("GenerateConfPage");
                 window.EnableNextButton = Status.No;
                 window.Press("GenerateButton");
                 Assert.Equal("done", ied.Dso.GetPropertyValue("WizardImport"));
@@ -84,8 +83,7 @@ namespace Tests
                 {
                     if (c.Item2)
                         window.Find<RadioButton>("OnlineRadioButton").PerformClick();
-                    while (window.Page != "GenerateConfPage")
-                        window.Press("NextButton");
+                    window.NextTo("GenerateConfPage");
                     Assert.Equal(TestWindow.UIText(c.Item4), window.Find<Button>("GenerateButton").Text);
                     Assert.Equal(TestWindow.UIText(c.Item5), window.Find<Label>("GenerateLabel").Text);
                 }

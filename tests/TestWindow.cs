@@ -52,6 +52,15 @@ namespace Tests
             Find<Button>(name).PerformClick();
         }
 
+        /// <summary>
+        /// Presses Next until the page is shown, five times at most.
+        /// </summary>
+        public void NextTo(string page)
+        {
+            for (int i = 0; i < 5 && Page != page; i++)
+                Press("NextButton");
+        }
+
         public new void SetWizardControlHelp(string helpFile, HelpNavigator navigator, string keyword)
         {
             HelpCalls.Add(helpFile + "|" + navigator + "|" + keyword);
