@@ -1,8 +1,8 @@
 // Stand-in for the PCM host tool's plug-in interfaces: only the members that the plug-in calls.
 namespace DRAVEVIO.PCM.PCMConfigurationWizard
 {
-    using System.ComponentModel;
     using System;
+    using System.ComponentModel;
     using System.Drawing;
     using Crownwood.DotNetMagic.Controls;
     using DRAVEVIO.PCM.PCMInterfaces;
