@@ -518,6 +518,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
 
                 Image img = Image.FromFile(Path.Combine(imgPath, "FI IED Common", "Configuration Wizard", "dravevio_logo.gif"));
                 parentWizard.Picture = img.GetThumbnailImage(64, 32, null, IntPtr.Zero);
+                img.Dispose();
             }
             catch (FileNotFoundException ex)
             {
@@ -541,6 +542,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
                 Image img = Image.FromFile(Path.Combine(ConnectivityPackagePath, imgFileName + ".jpg"));
                 Size size = parentWizard.Picture.Size;
                 parentWizard.Picture = img.GetThumbnailImage(size.Width, size.Height, null, IntPtr.Zero);
+                img.Dispose();
             }
             catch (FileNotFoundException ex)
             {
@@ -1105,7 +1107,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
             if (PCMDataLocation != "")
                 dest = Path.Combine(Path.Combine(PCMDataLocation, "FIConPackImportedCID"), "spazc40x.cid");
             else
-                dest = Path.Combine(Path.Combine(Assembly.GetExecutingAssembly().Location, "FIConPackImportedCID"), "spazc40x.cid");
+                dest = Path.Combine(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "FIConPackImportedCID"), "spazc40x.cid");
 
             string ip = "";
             string userID = "<user>";
@@ -1204,8 +1206,8 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
                     }
                     else
                     {
-                        if (!Directory.Exists(Path.Combine(Assembly.GetExecutingAssembly().Location, "FIConPackImportedCID")))
-                            Directory.CreateDirectory(Path.Combine(Assembly.GetExecutingAssembly().Location, "FIConPackImportedCID"));
+                        if (!Directory.Exists(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "FIConPackImportedCID")))
+                            Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "FIConPackImportedCID"));
                     }
                     if (File.Exists(dest))
                         File.Delete(dest);
@@ -1544,63 +1546,68 @@ namespace DRAVEVIO.FI.ConfigurationWizardAvanti
                 st.Close();
             }
             FileStream output = new FileStream(lfileName, FileMode.Open);
-            if (debug)
-                nso.Kernel.Navigator.OutputWindow.AddPane().OutputText("File stream open");
-
-            CreateDataSocket();
-            long offset = 0;
-
-            if (resume)
+            try
             {
-                offset = output.Length;
+                if (debug)
+                    nso.Kernel.Navigator.OutputWindow.AddPane().OutputText("File stream open");
 
-                if (offset > 0)
+                CreateDataSocket();
+                long offset = 0;
+
+                if (resume)
                 {
-                    SendFTPCommand("REST " + offset);
-                    if (retValue != 350)
+                    offset = output.Length;
+
+                    if (offset > 0)
                     {
-                        //Server doesnt support resuming..reset the size
-                        offset = 0;
+                        SendFTPCommand("REST " + offset);
+                        if (retValue != 350)
+                        {
+                            //Server doesnt support resuming..reset the size
+                            offset = 0;
+                        }
+                    }
+                    if (offset > 0)
+                    {
+                        if (debug)
+                        {
+                            nso.Kernel.Navigator.OutputWindow.AddPane().OutputText("seeking to " + offset);
+                        }
+                        long npos = output.Seek(offset, SeekOrigin.Begin);
+
+                        if (debug)
+                            nso.Kernel.Navigator.OutputWindow.AddPane().OutputText("new pos=" + npos);
+
                     }
                 }
-                if (offset > 0)
+                SendFTPCommand("RETR " + remFileName);
+
+
+                if (retValue != 150 && retValue != 125)
                 {
-                    if (debug)
+
+                    throw new IOException(reply.Substring(4));
+
+
+                }
+                while (true)
+                {
+                    bytes = cSocket.Receive(buffer, buffer.Length, 0);
+
+
+                    output.Write(buffer, 0, bytes);
+
+
+                    if (bytes <= 0)
                     {
-                        nso.Kernel.Navigator.OutputWindow.AddPane().OutputText("seeking to " + offset);
+                        break;
                     }
-                    long npos = output.Seek(offset, SeekOrigin.Begin);
-
-                    if (debug)
-                        nso.Kernel.Navigator.OutputWindow.AddPane().OutputText("new pos=" + npos);
-
                 }
             }
-            SendFTPCommand("RETR " + remFileName);
-
-
-            if (retValue != 150 && retValue != 125)
+            finally
             {
-
-                throw new IOException(reply.Substring(4));
-
-
+                output.Close();
             }
-            while (true)
-            {
-                bytes = cSocket.Receive(buffer, buffer.Length, 0);
-
-
-                output.Write(buffer, 0, bytes);
-
-
-                if (bytes <= 0)
-                {
-                    break;
-                }
-            }
-
-            output.Close();
             if (debug)
                 nso.Kernel.Navigator.OutputWindow.AddPane().OutputText("File stream closed");
             if (cSocket.Connected)
